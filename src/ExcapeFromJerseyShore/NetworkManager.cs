@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.GamerServices;
 
 using KiloWatt.Runtime.Support;
 
-using AvatarCustomAnimation;
 using InstancedModelSample;
 using ExcapeFromJerseyShore;
 using TeltaRix;

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using ExcapeFromJerseyShore.Game1;
+using static ExcapeFromJerseyShore.Game1;
 using Microsoft.Xna.Framework;
 namespace Avatar_Jetpack.GameScreens.MenuScreens
 {

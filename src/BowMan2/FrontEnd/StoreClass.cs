@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Avatar_Jetpack;
 using Microsoft.Xna.Framework.GamerServices;
-using ExcapeFromJerseyShore.Game1;
+using static ExcapeFromJerseyShore.Game1;
 
 
 namespace Avatar_Jetpack

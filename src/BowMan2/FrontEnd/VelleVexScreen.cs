@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using ExcapeFromJerseyShore.Game1;
+using static ExcapeFromJerseyShore.Game1;
 #endregion
 
 namespace Avatar_Jetpack.GameScreens.MenuScreens

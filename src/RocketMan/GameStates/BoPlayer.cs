@@ -6,8 +6,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using AvatarHotDog;
 using Avatar_Jetpack;
-using Avatar_Jetpack.RocketMap.GameStates;
-using Avatar_Jetpack.RocketMap;
+using static Avatar_Jetpack.RocketMap;
 
 namespace ExcapeFromJerseyShore
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using ExcapeFromJerseyShore;
 using Microsoft.Xna.Framework.Content;
 
-using BowMan.ManagedDrawables;
 namespace Avatar_Jetpack
 {
     public class SkyManager

@@ -12,7 +12,7 @@ using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
 using Avatar_Jetpack;
 using ExcapeFromJerseyShore;
-using GameHelper = ExcapeFromJerseyShore.Game1.GameHelper;
+using static ExcapeFromJerseyShore.Game1;
 
 namespace AvatarHotDog
 {

@@ -13,7 +13,6 @@ using KiloWatt.Runtime.Support;
 using TeltaRix;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
-using AvatarHotDogNetworking;
 using AvatarHotDog;
 using BloomPostprocess;
 using CustomAvatarAnimationSample;

@@ -1,5 +1,5 @@
 using TerrainLOD.Components;
-using ExcapeFromJerseyShore.Game1;
+using static ExcapeFromJerseyShore.Game1;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

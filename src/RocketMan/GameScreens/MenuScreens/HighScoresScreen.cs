@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Storage;
 using ExcapeFromJerseyShore;
 using Microsoft.Xna.Framework.Input;
 using Avatar_Jetpack;
-using Avatar_Jetpack.RocketMap.GameStates;
 
 namespace Avatar_Jetpack.GameScreens.MenuScreens
 {

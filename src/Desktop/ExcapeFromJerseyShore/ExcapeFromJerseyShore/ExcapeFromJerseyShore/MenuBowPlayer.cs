@@ -14,7 +14,6 @@ namespace ExcapeFromJerseyShore
     using CustomAvatarAnimation;
     using Avatar_Jetpack;
     using AvatarHotDog;
-    using _3DGame;
 
     public class MenuBowPlayer
     {
