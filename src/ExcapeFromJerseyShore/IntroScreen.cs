@@ -100,7 +100,10 @@ namespace Avatar_Jetpack
                 if ( Game1.GameHelper.CheckInput( Keys.Enter ) )
                 {   
                     Game1.GameHelper.FirstPlayerIndex = PlayerIndex.One;
+                    MenuScreen.MenuScreenStack = new Stack<GameScreen>();
+                    MenuScreen.ChangeScreen( MenuScreen.MMScreen );
                     FadeTransition.Activate( Game1.MainMenuScreen );
+                    Game1.HSManager.InitilizeHSCompotent( Game1.game );
                 }
             }
         }

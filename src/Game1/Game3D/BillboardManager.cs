@@ -31,7 +31,7 @@ namespace AvatarHotDog
         VertexBuffer[,] grassVertexBuffer = new VertexBuffer[4, 4];
         VertexDeclaration[,] grassVertexDeclaration = new VertexDeclaration[4, 4];
 
-        RemersTerrainManager terrain;
+        TerrainManager terrain;
         List<Vector3> TreeList = new List<Vector3>();
         List<Vector3> ShadowTreeList = new List<Vector3>();
         Vector3 MenuDefaultLocation = new Vector3(14.916f, 0, 55.44566f);
@@ -144,7 +144,7 @@ namespace AvatarHotDog
             CreateBillboardVerticesFromList(ref BigGrassBuffer, ref BigGrassDeclaration, returnValue);
         }
 
-        public void LoadBillBoards(ContentManager Content, RemersTerrainManager Terrain, TreeManager trees)
+        public void LoadBillBoards(ContentManager Content, TerrainManager Terrain, TreeManager trees)
         {
             terrain = Terrain;
 
@@ -300,9 +300,9 @@ namespace AvatarHotDog
                     bbVertices[i++] = new VertexPositionTexture(currentV3, new Vector2(0, 1));
                 }
 
-                buffer = new VertexBuffer(Game1.graphics.GraphicsDevice, bbVertices.Length * VertexPositionTexture.SizeInBytes, BufferUsage.WriteOnly);
+                buffer = new VertexBuffer(Game1.graphics.GraphicsDevice, typeof(VertexPositionTexture), bbVertices.Length, BufferUsage.WriteOnly);
                 buffer.SetData(bbVertices);
-                declaration = new VertexDeclaration(Game1.graphics.GraphicsDevice, VertexPositionTexture.VertexElements);
+                declaration = new VertexDeclaration(VertexPositionTexture.VertexElements);
             }
         }
     }

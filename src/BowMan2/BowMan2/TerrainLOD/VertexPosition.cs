@@ -16,7 +16,7 @@ namespace TerrainLOD.Components
         public static readonly int SizeInBytes = 12;
         public static readonly VertexElement[] VertexElements = new[]
         {
-            new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0)
+            new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0)
         };
     }
 }

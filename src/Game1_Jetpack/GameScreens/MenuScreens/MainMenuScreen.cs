@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using Avatar_Jetpack;
 using TeltaRix;
+using ExcapeFromJerseyShore;
 using Microsoft.Xna.Framework.GamerServices;
 #endregion
 

@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework;
 using Avatar_Jetpack;
 using System.IO.IsolatedStorage;
 using TeltaRix;
+using ExcapeFromJerseyShore;
 #endregion
 
 namespace Avatar_Jetpack.GameScreens.MenuScreens
@@ -15,6 +16,7 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
     public class DifficultySelectorScreen : GameScreen
     {
 
+        public bool Classic;    //the classic game's difficulty screen
         private Texture2D Background;
         private MenuScreenOptionManger MenuOptions;
         
@@ -82,6 +84,12 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
         /// </summary>
         public void MakeSelection()
         {
+            if (Classic)
+            {
+                Game1.ClassicGame.SetDifficulty((int)MenuOptions.OptionSelected() + 1);
+                FadeTransition.Activate(Game1.ClassicGame);
+                return;
+            }
             try
             {
                 switch (MenuOptions.OptionSelected())

@@ -14,7 +14,7 @@ namespace Avatar_Jetpack
     {
         public static CloudSystemManager cloudManager;
         public static TreeManager Trees;
-        public static RemersTerrainManager GameTerrain;
+        public static TerrainManager GameTerrain;
         public static BillboardManager billboardManager;
         public  static HouseModelManager houseManager;
         public void LoadContent(ContentManager Content)
@@ -24,7 +24,8 @@ namespace Avatar_Jetpack
             cloudManager = new CloudSystemManager(Content, 0);
 
             //load everything related to the ground here
-            GameTerrain = new RemersTerrainManager(Content, 0, Content.Load<Effect>("Terrain/Series4Effects"));
+            GameTerrain = new TerrainManager();
+            GameTerrain.LoadTerrain(Content, Game1.graphics, 0);
 
             houseManager = new HouseModelManager();
             houseManager.LoadContent(Content);

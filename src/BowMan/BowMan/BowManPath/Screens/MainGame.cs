@@ -126,8 +126,8 @@ namespace Avatar_Jetpack
                 Game1.graphics.GraphicsDevice,
                 1280,
                 720,
-             1,
-            SurfaceFormat.Bgr32);
+             false,
+            SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
         
             CurrentFrame = Content.Load<Texture2D>("Intro/IntroScreen");
         }
@@ -160,7 +160,7 @@ namespace Avatar_Jetpack
 
            ActiveMap.DrawClouds(gameTime, Camera);
            Sprite.Begin(SpriteBlendMode.AlphaBlend,SpriteSortMode.Deferred, SaveStateMode.SaveState);
-           Sprite.Draw(CurrentFrame, Vector2.Zero, new Color(255,255,255,blurAmount));
+           Sprite.Draw(CurrentFrame, Vector2.Zero, new Color(255,255,255,(int)blurAmount));
             Sprite.End();
            
             

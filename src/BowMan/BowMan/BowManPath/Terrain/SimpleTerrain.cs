@@ -234,7 +234,7 @@ namespace TerrainDemo
             ib = new IndexBuffer(device, typeof(Int16), localIndexData.Length, BufferUsage.WriteOnly);
             ib.SetData<Int16>(localIndexData);
 
-            declaration = new VertexDeclaration(device, SimpleTerrainVertex.DeclarationElements);
+            declaration = new VertexDeclaration(SimpleTerrainVertex.DeclarationElements);
             terrainShader = cm.Load<Effect>("Terrain/SimpleTerrain/SimpleTerrain");
 
             detailMap1 = cm.Load<Texture2D>("Terrain/SimpleTerrain/sand");
@@ -304,9 +304,9 @@ namespace TerrainDemo
             {
                 return(new VertexElement[]
 		        {
-			        new VertexElement(0, 0, VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Position, 0),
-			        new VertexElement(0, sizeof(float) * 3 , VertexElementFormat.Vector3, VertexElementMethod.Default, VertexElementUsage.Normal, 0),
-			        new VertexElement(0, sizeof(float) * 6, VertexElementFormat.Vector2, VertexElementMethod.Default, VertexElementUsage.TextureCoordinate, 0),
+			        new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+			        new VertexElement(sizeof(float) * 3 , VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+			        new VertexElement(sizeof(float) * 6, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
 		        }
                 );
             }
