@@ -24,6 +24,7 @@ namespace ExcapeFromJerseyShore
         public void InitilizeHSCompotent(Game game)
         {
             hsc = new HighscoreComponent(game, Game1.GameHelper.FirstPlayerIndex);
+            hsc.Update(null);   //the storage device is chosen now, with the first player
         }
 
         public void Update(GameTime gameTime)

@@ -601,6 +601,7 @@ namespace Avatar_Jetpack
                 createCount = 0;
                 if (!FindingSesh)
                 {
+                    FindingSesh = true;     //one search at a time: a second one would dispose the session just joined
                     Game1.multiThreading.AddTask(FindNewGame, null, null);
                 }
             }

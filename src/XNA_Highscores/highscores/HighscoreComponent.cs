@@ -28,6 +28,9 @@ namespace Highscores
             player_ = player;
         }
 
+        /// <summary>
+        /// Asks for a storage device until there is one.
+        /// </summary>
         public override void Update(GameTime gameTime)
         {
             if (storage_ == null && !Guide.IsVisible)
