@@ -1,0 +1,9 @@
+using Xunit;
+
+namespace ExcapeFromJerseyShore.Tests
+{
+    public class MainMenuTests
+    {
+        readonly GameFixture game = GameFixture.Instance;
+    }
+}
