@@ -59,6 +59,9 @@ namespace CustomAvatarAnimation
         public void Update(TimeSpan elapsedAnimationTime, bool loop)
         {
             currentKeyframe = Math.Clamp(currentKeyframe, 0, keyframes.Count);
+            // going backward starts from every keyframe passed, also those a caller moved currentKeyframe back over
+            if (elapsedAnimationTime < TimeSpan.Zero)
+                currentKeyframe = keyframes.Count(k => k.Time <= position);
             position += elapsedAnimationTime;
             if (position > length || position < TimeSpan.Zero)
             {
