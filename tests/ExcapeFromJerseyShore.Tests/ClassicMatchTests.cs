@@ -1,7 +1,6 @@
 extern alias BowMan;
 using System;
 using System.Collections;
-using System.Reflection;
 using Avatar_Jetpack;
 using Avatar_Jetpack.GameScreens.MenuScreens;
 using CustomAvatarAnimationSample;
@@ -26,13 +25,13 @@ namespace ExcapeFromJerseyShore.Tests
             float? landed = Shoot(classic, 150);
             Assert.True(landed > ((Vector2)Read(Read(classic, "Archer1"), "StartPos")).X + 1000);
             // the AI's arrow, then player one's turn again
-            Assert.True(Updates(3000, () => (bool)Get(Get(classic, "Player1Arrow"), "InUse")));
+            Assert.True(game.Updates(3000, () => (bool)MenuSteps.Field(MenuSteps.Field(classic, "Player1Arrow"), "InUse")));
             Assert.True(Ready(classic, PlayerIndex.One));
 
             game.Press(Buttons.Start);
             Assert.True((bool)Read(classic, "Paused"));
             game.Press(Buttons.A);
-            Assert.True(Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
+            Assert.True(game.Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
             Assert.Same(MenuScreen.classSelectTypeScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
         }
 
@@ -60,16 +59,16 @@ namespace ExcapeFromJerseyShore.Tests
                     if (landed == null)
                     {
                         hits++;
-                        Assert.True(Updates(300, () => (int)Get(rings, "Rings") == before - 1));
+                        Assert.True(game.Updates(300, () => (int)MenuSteps.Field(rings, "Rings") == before - 1));
                     }
                     else
                         power = Math.Min(350, power * MathF.Sqrt((goal - start) / (landed.Value - start)));
                 }
                 Assert.Equal(3, hits);
-                Assert.True(Updates(1000, () => (bool)Get(classic, "Paused")));
+                Assert.True(game.Updates(1000, () => (bool)MenuSteps.Field(classic, "Paused")));
                 Assert.Equal(oneAims ? BowMan1.PauseState.Player1Win : BowMan1.PauseState.Player2Win, Read(classic, "currentPauseState"));
                 game.Press(PlayerIndex.Two, Buttons.A);
-                Assert.True(Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
+                Assert.True(game.Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
                 Assert.Same(MenuScreen.classSelectTypeScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
             }
             finally
@@ -83,7 +82,7 @@ namespace ExcapeFromJerseyShore.Tests
         {
             if (game.Run(() => Game1.GameScreenStack.Peek() == Game1.Introscreen))
                 game.Press(Buttons.Start);
-            Assert.True(Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
+            Assert.True(game.Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
             while (game.Run(() => MenuScreen.MenuScreenStack.Peek() != MenuScreen.MMScreen))
                 game.Press(Buttons.B);
             Choose(MenuScreen.MMScreen, 1);
@@ -94,7 +93,7 @@ namespace ExcapeFromJerseyShore.Tests
                 game.Press(PlayerIndex.Two, Buttons.Start);
             }
             Choose(MenuScreen.classicDifficultyScreen, 0);
-            Assert.True(Updates(300, () => Game1.GameScreenStack.Peek() == Game1.ClassicGame));
+            Assert.True(game.Updates(300, () => Game1.GameScreenStack.Peek() == Game1.ClassicGame));
             return Game1.ClassicGame;
         }
 
@@ -118,9 +117,9 @@ namespace ExcapeFromJerseyShore.Tests
             Assert.True(Ready(classic, player));
             game.Press(player, Buttons.A);
             Vector2 wanted = power * Vector2.Normalize(new Vector2(player == PlayerIndex.One ? 1 : -1, -1));
-            Assert.True(Updates(100, () =>
+            Assert.True(game.Updates(100, () =>
             {
-                float shown = (float)Get(classic, "ArrowPower"), angle = (float)Get(classic, "ArrowAngle");
+                float shown = (float)MenuSteps.Field(classic, "ArrowPower"), angle = (float)MenuSteps.Field(classic, "ArrowAngle");
                 Vector2 move = (shown * new Vector2(MathF.Cos(angle), MathF.Sin(angle)) - wanted) / 7.5f;
                 BowMan::Microsoft.Xna.Framework.Input.GamePad.TestStates[(int)player] = new GamePadState(
                     Vector2.Clamp(new Vector2(move.X, -move.Y), -Vector2.One, Vector2.One), Vector2.Zero, 0, 0, new Buttons[0]);
@@ -130,7 +129,7 @@ namespace ExcapeFromJerseyShore.Tests
             IList landed = (IList)Read(classic, "ArrowsInGroundv2");
             int count = game.Run(() => landed.Count);
             game.Press(player, Buttons.A);
-            Assert.True(Updates(1000, () => !(bool)Get(Get(classic, "Player1Arrow"), "InUse")));
+            Assert.True(game.Updates(1000, () => !(bool)MenuSteps.Field(MenuSteps.Field(classic, "Player1Arrow"), "InUse")));
             return game.Run(() => landed.Count > count ? ((Vector2)landed[count]).X : (float?)null);
         }
 
@@ -138,35 +137,13 @@ namespace ExcapeFromJerseyShore.Tests
         bool Ready(BowMan1 classic, PlayerIndex player)
         {
             int shown = 0;
-            return Updates(3000, () => (shown = (bool)Get(Get(classic, "ActiveTutorial"), "Draw") ? shown + 1 : 0) > 1
-                && (bool)Get(classic, "FirstPlayerTurn") == (player == PlayerIndex.One));
-        }
-
-        /// <summary>Ticks without drawing (a drawn classic frame takes over 0.1 s under Xvfb) until the condition holds.</summary>
-        bool Updates(int count, Func<bool> until)
-        {
-            return game.Run(() =>
-            {
-                for (int i = 0; i < count; i++)
-                {
-                    GameFixture.Game.SuppressDraw();
-                    GameFixture.Game.Tick();
-                    if (until())
-                        return true;
-                }
-                return false;
-            });
+            return game.Updates(3000, () => (shown = (bool)MenuSteps.Field(MenuSteps.Field(classic, "ActiveTutorial"), "Draw") ? shown + 1 : 0) > 1
+                && (bool)MenuSteps.Field(classic, "FirstPlayerTurn") == (player == PlayerIndex.One));
         }
 
         object Read(object owner, string name)
         {
-            return game.Run(() => Get(owner, name));
-        }
-
-        /// <summary>Reads a field the screen shows (rings, arrows, aim) but does not expose.</summary>
-        static object Get(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+            return game.Run(() => MenuSteps.Field(owner, name));
         }
     }
 }

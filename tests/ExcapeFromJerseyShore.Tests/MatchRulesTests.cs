@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Avatar_Jetpack;
 using InstancedModelSample;
 using Microsoft.Xna.Framework;
@@ -119,8 +118,8 @@ namespace ExcapeFromJerseyShore.Tests
                 ContentManager content = Game1.offThreadContent;
                 TreeManager trees = new TreeManager(content.Load<InstancedModel>("BoTree/NewTree/NewTree"), content.Load<InstancedModel>("BoTree/NewTree/StumpAndLog"), content);
                 trees.SetTrees(new List<Vector3> { new Vector3(10, 0, 10), new Vector3(300, 20, 140), new Vector3(250, 5, 200), new Vector3(1000, 0, 900) });
-                Matrix[,][] squares = Private<Matrix[,][]>(trees, "TreeWorlds");
-                BoundingBox[,] boxes = Private<BoundingBox[,]>(trees, "Boxes");
+                Matrix[,][] squares = (Matrix[,][])MenuSteps.Field(trees, "TreeWorlds");
+                BoundingBox[,] boxes = (BoundingBox[,])MenuSteps.Field(trees, "Boxes");
                 Assert.Single(squares[0, 0]);
                 Assert.Single(squares[1, 1]);
                 Assert.Single(squares[2, 1]);
@@ -135,7 +134,7 @@ namespace ExcapeFromJerseyShore.Tests
                                             Matrix.CreatePerspectiveFieldOfView(0.1f, 1f, 1f, 350f);
                 trees.DrawTrees(camera);
                 trees.DetermineActiveGridSquares();
-                Assert.Equal(new[] { new Point(2, 1) }, Private<List<Point>>(trees, "ActiveSquares"));
+                Assert.Equal(new[] { new Point(2, 1) }, (List<Point>)MenuSteps.Field(trees, "ActiveSquares"));
             });
         }
 
@@ -154,12 +153,6 @@ namespace ExcapeFromJerseyShore.Tests
             Assert.Contains(thrown, errors);
             Assert.Contains(null, errors);
             Assert.Equal(gameThread, completedOn);
-        }
-
-        /// <summary>A private field (read, never driven).</summary>
-        static T Private<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 }

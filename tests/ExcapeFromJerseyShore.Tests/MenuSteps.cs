@@ -62,9 +62,10 @@ namespace ExcapeFromJerseyShore.Tests
             return (MenuScreenOptionManger)Field(screen, "MenuOptions");
         }
 
+        /// <summary>A field the game keeps to itself (read, never driven).</summary>
         public static object Field(object owner, string name)
         {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            return owner.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
     }
 }

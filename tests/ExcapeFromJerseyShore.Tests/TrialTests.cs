@@ -1,4 +1,3 @@
-using System.Reflection;
 using Avatar_Jetpack;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -53,7 +52,7 @@ namespace ExcapeFromJerseyShore.Tests
         {
             object value = Game1.ClassicGame;
             foreach (string name in path)
-                value = value.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(value);
+                value = MenuSteps.Field(value, name);
             return value;
         }
     }
