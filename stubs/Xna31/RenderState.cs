@@ -2,6 +2,8 @@
 // written (3.1 defaults at first) and every write sets the device's BlendState, DepthStencilState and RasterizerState from it,
 // which also brings them back after a SpriteBatch changed them (3.1's SaveStateMode.SaveState restored them).
 // The alpha test has no MonoGame counterpart and is kept as values.
+using System.Collections.Generic;
+
 namespace Microsoft.Xna.Framework.Graphics
 {
     public class RenderState
@@ -15,7 +17,8 @@ namespace Microsoft.Xna.Framework.Graphics
         bool alphaTestEnable;
         int referenceAlpha;
         CompareFunction alphaFunction = CompareFunction.Always;
-        BlendState blendState = BlendState.Opaque;
+        // MonoGame's state objects can't change once bound: one BlendState for each source/destination pair written.
+        static readonly Dictionary<(Blend, Blend), BlendState> blendStates = new Dictionary<(Blend, Blend), BlendState>();
 
         internal RenderState(GraphicsDevice device)
         {
@@ -25,19 +28,19 @@ namespace Microsoft.Xna.Framework.Graphics
         public bool AlphaBlendEnable
         {
             get { return alphaBlendEnable; }
-            set { alphaBlendEnable = value; blendState = null; Apply(); }
+            set { alphaBlendEnable = value; Apply(); }
         }
 
         public Blend SourceBlend
         {
             get { return sourceBlend; }
-            set { sourceBlend = value; blendState = null; Apply(); }
+            set { sourceBlend = value; Apply(); }
         }
 
         public Blend DestinationBlend
         {
             get { return destinationBlend; }
-            set { destinationBlend = value; blendState = null; Apply(); }
+            set { destinationBlend = value; Apply(); }
         }
 
         public bool DepthBufferWriteEnable
@@ -70,11 +73,11 @@ namespace Microsoft.Xna.Framework.Graphics
             set { alphaFunction = value; Apply(); }
         }
 
-        // MonoGame's state objects can't change once bound: a changed blend gets a new BlendState.
         void Apply()
         {
-            if (blendState == null)
-                blendState = !alphaBlendEnable ? BlendState.Opaque : new BlendState
+            BlendState blendState = BlendState.Opaque;
+            if (alphaBlendEnable && !blendStates.TryGetValue((sourceBlend, destinationBlend), out blendState))
+                blendStates[(sourceBlend, destinationBlend)] = blendState = new BlendState
                 {
                     ColorSourceBlend = sourceBlend,
                     AlphaSourceBlend = sourceBlend,
