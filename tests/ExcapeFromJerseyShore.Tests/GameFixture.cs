@@ -75,13 +75,16 @@ namespace ExcapeFromJerseyShore.Tests
             return result;
         }
 
-        /// <summary>Ticks the game until the condition holds (checked after each frame) or the frames run out.</summary>
-        public bool Frames(int count, Func<bool> until = null)
+        /// <summary>Ticks the game until the condition holds (checked after each frame) or the frames run out;
+        /// without drawing where draw is false.</summary>
+        public bool Frames(int count, Func<bool> until = null, bool draw = true)
         {
             return Run(() =>
             {
                 for (int i = 0; i < count; i++)
                 {
+                    if (!draw)
+                        Game.SuppressDraw();
                     Game.Tick();
                     if (until != null && until())
                         return true;

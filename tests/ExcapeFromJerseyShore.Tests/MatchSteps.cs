@@ -17,17 +17,7 @@ namespace ExcapeFromJerseyShore.Tests
         /// <summary>Ticks Update alone (the match's drawing is slow under Xvfb) until the condition holds.</summary>
         public static bool Updates(this GameFixture game, int count, Func<bool> until)
         {
-            return game.Run(() =>
-            {
-                for (int i = 0; i < count; i++)
-                {
-                    Game1.game.SuppressDraw();
-                    Game1.game.Tick();
-                    if (until())
-                        return true;
-                }
-                return false;
-            });
+            return game.Frames(count, until, false);
         }
 
         /// <summary>Main menu, Play Game, single player, the difficulty (0 easy .. 2 hard); waits for the match.</summary>
