@@ -860,6 +860,9 @@ namespace Avatar_Jetpack
                 }
 
                 networkSession = NetworkSession.JoinInvited(1);
+
+                HookSessionEvents();
+                _3DGameManager.NetworkGame = true;
             }
             catch (Exception)
             {

@@ -1,5 +1,5 @@
 // Stands in for Xbox LIVE sign-in (Microsoft.Xna.Framework.GamerServices): Gamer, SignedInGamer and its collection,
-// privileges, game defaults and the SignedIn/SignedOut events. Profiles are signed in by GamerServicesComponent.
+// privileges, game defaults and the SignedIn/SignedOut events. Profiles are signed in and out by GamerServicesComponent.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -36,6 +36,12 @@ namespace Microsoft.Xna.Framework.GamerServices
             SignedInGamers.Add(gamer);
             SignedIn?.Invoke(null, new SignedInEventArgs(gamer));
         }
+
+        internal static void SignOut(SignedInGamer gamer)
+        {
+            SignedInGamers.Remove(gamer);
+            SignedOut?.Invoke(null, new SignedOutEventArgs(gamer));
+        }
     }
 
     public class SignedInGamerCollection : ReadOnlyCollection<SignedInGamer>
@@ -59,6 +65,11 @@ namespace Microsoft.Xna.Framework.GamerServices
         internal void Add(SignedInGamer gamer)
         {
             Items.Add(gamer);
+        }
+
+        internal void Remove(SignedInGamer gamer)
+        {
+            Items.Remove(gamer);
         }
     }
 

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -179,8 +180,13 @@ namespace Microsoft.Xna.Framework.Net
         public event EventHandler<GamerLeftEventArgs> GamerLeft;
         public event EventHandler<NetworkSessionEndedEventArgs> SessionEnded;
 
-        /// <summary>Never raised: there are no invitations without Xbox LIVE.</summary>
-        public static event EventHandler<InviteAcceptedEventArgs> InviteAccepted { add { } remove { } }
+        /// <summary>Raised when the player accepts an invitation in the guide (GamerServicesComponent's J key).</summary>
+        public static event EventHandler<InviteAcceptedEventArgs> InviteAccepted;
+
+        internal static void AcceptInvitation()
+        {
+            InviteAccepted?.Invoke(null, new InviteAcceptedEventArgs());
+        }
 
         public static NetworkSession Create(NetworkSessionType sessionType, int maxLocalGamers, int maxGamers, int privateGamerSlots, NetworkSessionProperties sessionProperties)
         {
@@ -256,9 +262,23 @@ namespace Microsoft.Xna.Framework.Net
             return session;
         }
 
+        /// <summary>Joins, as Join does, the newest live session registered on this machine: the one the invitation came from.</summary>
         public static NetworkSession JoinInvited(int maxLocalGamers)
         {
-            throw new InvalidOperationException("No invitations without Xbox LIVE.");
+            Directory.CreateDirectory(Registry);
+            foreach (string file in Directory.GetFiles(Registry, "*.session").OrderByDescending(File.GetLastWriteTimeUtc))
+            {
+                try
+                {
+                    string[] lines = File.ReadAllLines(file);
+                    return Join(new AvailableNetworkSession { Address = lines[0], Port = int.Parse(lines[1]) });
+                }
+                catch (Exception)
+                {
+                    // stale, full or gone: an older session may still be hosted
+                }
+            }
+            throw new InvalidOperationException("No other copy of the game hosts a session to be invited to.");
         }
 
         public static AvailableNetworkSessionCollection EndFind(IAsyncResult result) => ((Task<AvailableNetworkSessionCollection>)result).Result;

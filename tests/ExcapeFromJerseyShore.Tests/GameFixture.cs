@@ -113,6 +113,15 @@ namespace ExcapeFromJerseyShore.Tests
             Press(PlayerIndex.One, buttons);
         }
 
+        /// <summary>Holds the key that the gamer services stand-in reads for the guide for one frame, then lets go for one.</summary>
+        public void PressGuideKey(Keys key)
+        {
+            BowMan::Microsoft.Xna.Framework.GamerServices.GamerServicesComponent.TestKeys = new KeyboardState(key);
+            Frames(1);
+            BowMan::Microsoft.Xna.Framework.GamerServices.GamerServicesComponent.TestKeys = new KeyboardState();
+            Frames(1);
+        }
+
     }
 
     /// <summary>

@@ -44,6 +44,26 @@ namespace ExcapeFromJerseyShore.Tests
         }
 
         [Fact]
+        public void AcceptingAnInvitationJoinsTheHostingPeersMatchAndWithNoHostTheMenuGoesBack()
+        {
+            game.ToMainMenu();
+            game.PressGuideKey(Keys.J);  // no copy hosts: JoinInvited throws and the handler leaves the menu
+            Assert.Same(Game1.Introscreen, game.Run(() => Game1.GameScreenStack.Peek()));
+            game.PressGuideKey(Keys.J);  // on the intro the handler keeps the last screen
+            Assert.Same(Game1.Introscreen, game.Run(() => Game1.GameScreenStack.Peek()));
+
+            game.ToMainMenu();
+            using (NetworkSession peer = NetworkSession.Create(NetworkSessionType.PlayerMatch, 1, 2, 0, null))
+            {
+                game.PressGuideKey(Keys.J);
+                Assert.True(game.Frames(300, () => Game1.GameScreenStack.Peek() == Game1.MainGameScreen && _3DGameManager.Player2.Gamer.Networked));
+                peer.Update();
+                Assert.Equal(2, peer.AllGamers.Count);
+            }
+            Assert.True(game.Frames(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
+        }
+
+        [Fact]
         public void ReadDataTakesRingsOnlyWhenRingChangeCountHasRunOutAndNeverGivesThemBack()
         {
             game.ToMainMenu();

@@ -1,7 +1,6 @@
-using System;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace ExcapeFromJerseyShore.Tests
@@ -13,27 +12,28 @@ namespace ExcapeFromJerseyShore.Tests
         [Fact]
         public void SigningOutGivesPlayerOneARandomAvatarAndSigningInTheGamers()
         {
+            game.ToMainMenu();
+            SignedInGamer gamer = game.Run(() => Gamer.SignedInGamers[PlayerIndex.One]);
+            AvatarDescription before = game.Run(() => _3DGameManager.Player1.Gamer.Discription);
+
+            game.PressGuideKey(Keys.M);
             game.Run(() =>
             {
-                SignedInGamer gamer = Gamer.SignedInGamers[PlayerIndex.One];
-                AvatarDescription before = _3DGameManager.Player1.Gamer.Discription;
-                Raise("SignedOut", new SignedOutEventArgs(gamer));
+                Assert.Null(Gamer.SignedInGamers[PlayerIndex.One]);
                 AvatarDescription random = _3DGameManager.Player1.Gamer.Discription;
                 Assert.True(random.IsValid);
                 Assert.NotSame(before, random);
                 Assert.NotSame(gamer.Avatar, random);
+            });
 
-                AvatarDescription second = _3DGameManager.Player2.Gamer.Discription;
-                Raise("SignedIn", new SignedInEventArgs(gamer));
+            AvatarDescription second = game.Run(() => _3DGameManager.Player2.Gamer.Discription);
+            game.PressGuideKey(Keys.M);
+            game.Run(() =>
+            {
+                Assert.Same(gamer, Gamer.SignedInGamers[PlayerIndex.One]);
                 Assert.Same(gamer.Avatar, _3DGameManager.Player1.Gamer.Discription);
                 Assert.Same(second, _3DGameManager.Player2.Gamer.Discription);
             });
-        }
-
-        /// <summary>Raises the stand-in's static event as the gamer services would.</summary>
-        static void Raise(string name, EventArgs args)
-        {
-            ((Delegate)typeof(SignedInGamer).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).DynamicInvoke(null, args);
         }
     }
 }

@@ -249,7 +249,7 @@ namespace ExcapeFromJerseyShore
         }
         public static void LastScreen()
         {
-            if (GameScreenStack.Count > 0)
+            if (GameScreenStack.Count > 1)
                 GameScreenStack.Pop();
         }
         public static void ChangeScreen(GameScreen Screen)
