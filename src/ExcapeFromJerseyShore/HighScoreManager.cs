@@ -34,7 +34,8 @@ namespace ExcapeFromJerseyShore
 
         public void GetHighScores()
         {
-            Shown = new List<Highscore>(hsc.Scores);
+            lock (hsc.Scores)
+                Shown = new List<Highscore>(hsc.Scores);
         }
 
         public void Draw(Vector2 Position)

@@ -481,11 +481,11 @@ namespace Avatar_Jetpack
                     else
                     {
                         WriteData(gamer.IsHost);                        
-                    }
 
-                    networkSession.LocalGamers[0].SendData(
-                        packetWriter,
-                        SendDataOptions.InOrder);
+                        networkSession.LocalGamers[0].SendData(
+                            packetWriter,
+                            SendDataOptions.InOrder);
+                    }
                 }
             }
         }
@@ -690,7 +690,7 @@ namespace Avatar_Jetpack
                     }
 
                     // Join the first session we found.
-                    for (int m = 0; m < availableSessions.Count; m++)
+                    for (int m = 0; m < availableSessions.Count && networkSession == null; m++)
                     {
                         if (!availableSessions[m].SessionProperties[0].HasValue)
                         {
@@ -700,7 +700,7 @@ namespace Avatar_Jetpack
                             {
                                 try
                                 {
-                                    networkSession = NetworkSession.Join(availableSessions[a]);
+                                    networkSession = NetworkSession.Join(availableSessions[m]);
 
                                     HookSessionEvents();
 

@@ -65,5 +65,24 @@ namespace ExcapeFromJerseyShore.Tests
             shorter.Update(Second / 60, false);
             Assert.Equal(Second / 60, shorter.CurrentPosition);
         }
+
+        [Fact]
+        public void WrappingOrSeekingBeforeABonesFirstKeyframeTakesItBackToIdentity()
+        {
+            Matrix late = Matrix.CreateTranslation(2, 0, 0);
+            CustomAvatarAnimationPlayer player = new CustomAvatarAnimationPlayer("Loop", 3 * Second, new List<Keyframe> { new Keyframe(3, 2 * Second, late) });
+
+            player.Update(2.5 * Second, true);
+            Assert.Equal(late, player.BoneTransforms[3]);
+            player.Update(Second, true);
+            Assert.Equal(Second / 2, player.CurrentPosition);
+            Assert.Equal(Matrix.Identity, player.BoneTransforms[3]);
+
+            player.Update(2 * Second, true);
+            Assert.Equal(late, player.BoneTransforms[3]);
+            player.CurrentPosition = Second;
+            player.Update(TimeSpan.Zero, false);
+            Assert.Equal(Matrix.Identity, player.BoneTransforms[3]);
+        }
     }
 }

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Avatar_Jetpack;
+using AvatarHotDog;
 using InstancedModelSample;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using static ExcapeFromJerseyShore._3DGameManager;
 
@@ -136,6 +139,46 @@ namespace ExcapeFromJerseyShore.Tests
                 trees.DetermineActiveGridSquares();
                 Assert.Equal(new[] { new Point(2, 1) }, (List<Point>)MenuSteps.Field(trees, "ActiveSquares"));
             });
+        }
+
+        [Fact]
+        public void TreesAndStumpsStandWhereTheTreeMapIsLit()
+        {
+            game.Run(() =>
+            {
+                // rows 0-255 of the map (its first half, row by row) are lit
+                Texture2D map = new Texture2D(Game1.graphics.GraphicsDevice, 512, 512);
+                map.SetData(Enumerable.Range(0, 512 * 512).Select(i => i < 512 * 256 ? Color.White : Color.Black).ToArray());
+                ContentManager content = Game1.offThreadContent;
+                TreeManager trees = new TreeManager(content.Load<InstancedModel>("BoTree/NewTree/NewTree"), content.Load<InstancedModel>("BoTree/NewTree/StumpAndLog"), new TreeMapContent(map));
+                IEnumerable<Vector2> rows = trees.GenerateTreeRows().Select(p => new Vector2(p.X, p.Z));
+                Vector2[] fromMap = ((Matrix[])MenuSteps.Field(trees, "AllTrees")).Concat((Matrix[])MenuSteps.Field(trees, "AllStumps"))
+                    .Select(world => new Vector2(world.Translation.X, world.Translation.Z)).Except(rows).ToArray();
+                Assert.NotEmpty(fromMap);
+                Assert.All(fromMap, spot => Assert.InRange(spot.Y, -1, 255));
+            });
+        }
+
+        /// <summary>The game's content, but for the tree map.</summary>
+        class TreeMapContent : ContentManager
+        {
+            readonly Texture2D map;
+
+            public TreeMapContent(Texture2D map) : base(Game1.offThreadContent.ServiceProvider, "Content")
+            {
+                this.map = map;
+            }
+
+            public override T Load<T>(string assetName)
+            {
+                return assetName == "Terrain/MapTrees" ? (T)(object)map : base.Load<T>(assetName);
+            }
+        }
+
+        [Fact]
+        public void AnArcherWhoseAvatarIsNotLoadedYetIsNotDrawn()
+        {
+            game.Run(() => new AvatarPlayer().Draw3D(MainGame.Camera));
         }
 
         [Fact]

@@ -35,6 +35,16 @@ namespace ExcapeFromJerseyShore.Tests
         }
 
         [Fact]
+        public void TheRulesScreenDrawsInTheMenusBatchAndBLeavesIt()
+        {
+            game.ToMainMenu();
+            game.Run(() => MenuScreen.ChangeScreen(new GameRulesScreen()));
+            game.Frames(1);
+            game.Press(Buttons.B);
+            Assert.Same(MenuScreen.MMScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
+        }
+
+        [Fact]
         public void TheBuyScreenIsTheMarketplaceWhenSignedInElseTheSignIn()
         {
             TextWriter console = Console.Out;

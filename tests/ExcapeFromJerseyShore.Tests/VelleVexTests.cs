@@ -22,7 +22,7 @@ namespace ExcapeFromJerseyShore.Tests
             Assert.Equal(box + 1, Box(boxes));
             Assert.Equal(0, Shown(boxes));
             game.Press(Buttons.DPadUp);
-            Assert.Equal(3, Shown(boxes));
+            Assert.Equal(1, Shown(boxes));
             game.Press(Buttons.DPadDown);
             Assert.Equal(0, Shown(boxes));
             game.Press(Buttons.DPadRight);

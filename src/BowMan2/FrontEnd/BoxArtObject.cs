@@ -56,7 +56,7 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
             {
                 pos2.Y = CenterPos.Y - ((i - selectedIndex) * BoxOffset);
                 pos2.X = CenterPos.X - ((i - selectedIndex) * BoxXOffset);
-                c.A = (byte)(CenterAlpha - ((i - selectedIndex) * AlphaOffset));
+                c.A = (byte)MathHelper.Max(0, CenterAlpha - ((i - selectedIndex) * AlphaOffset));
                 Boxes[i].SetDesired(pos2, c, .44f);
             }
 
@@ -64,7 +64,7 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
             {
                 pos2.Y = CenterPos.Y - ((selectedIndex - i) * BoxOffset);
                 pos2.X = CenterPos.X + ((selectedIndex - i) * BoxXOffset);
-                c.A = (byte)(CenterAlpha - ((selectedIndex - i) * AlphaOffset));
+                c.A = (byte)MathHelper.Max(0, CenterAlpha - ((selectedIndex - i) * AlphaOffset));
                 Boxes[i].SetDesired(pos2, c, .44f);
             }
 
@@ -94,12 +94,12 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
 
         public void NextScreenShot()
         {
-            Boxes[selectedIndex].PreviousScreenShot();
+            Boxes[selectedIndex].NextScreenShot();
         }
 
         public void PrevScreenShot()
         {
-            Boxes[selectedIndex].NextScreenShot();
+            Boxes[selectedIndex].PreviousScreenShot();
         }
 
         public void NextBox()

@@ -36,7 +36,7 @@ namespace MotionBlurSample
         {
             //Get the elapsed time from gameTime in seconds, and put it into the
             //frame times array.
-            float f = gameTime.ElapsedRealTime.Milliseconds / 1000f;
+            float f = (float)gameTime.ElapsedRealTime.TotalSeconds;
             fpsBuffer[fpsIndex] = f;
             //Increment the index
             fpsIndex++;

@@ -203,7 +203,7 @@ namespace Avatar_Jetpack
 
             int[,] Treedata = new int[treeMap.Width, treeMap.Height];
             for (int x = 0; x < treeMap.Width; x++)
-                for (int y = 0; y < treeMap.Height; y++) Treedata[x, y] = Colors[y + x * treeMap.Height].R;
+                for (int y = 0; y < treeMap.Height; y++) Treedata[x, y] = Colors[x + y * treeMap.Width].R;
 
             List<Vector3> PositionsList = new List<Vector3>();
             Random rand = new Random();
@@ -252,7 +252,7 @@ namespace Avatar_Jetpack
 
             int[,] Treedata = new int[treeMap.Width, treeMap.Height];
             for (int x = 0; x < treeMap.Width; x++)
-                for (int y = 0; y < treeMap.Height; y++) Treedata[x, y] = Colors[y + x * treeMap.Height].R;
+                for (int y = 0; y < treeMap.Height; y++) Treedata[x, y] = Colors[x + y * treeMap.Width].R;
 
             List<Vector3> PositionsList = new List<Vector3>();
             Random rand = new Random();

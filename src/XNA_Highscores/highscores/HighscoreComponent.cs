@@ -21,6 +21,7 @@ namespace Highscores
         public event HighscoresChanged HighscoresChanged;
         PlayerIndex player_;
         int next_;
+        bool selecting_;
 
         public HighscoreComponent(Game game, PlayerIndex player)
             : base(game)
@@ -33,13 +34,24 @@ namespace Highscores
         /// </summary>
         public override void Update(GameTime gameTime)
         {
-            if (storage_ == null && !Guide.IsVisible)
+            if (storage_ == null && !selecting_ && !Guide.IsVisible)
+            {
+                selecting_ = true;
                 Guide.BeginShowStorageDeviceSelector(player_, StorageSelected, null);
+            }
         }
 
+        /// <summary>
+        /// The selector's callback, run on another thread: Scores changes only under its lock.
+        /// </summary>
         void StorageSelected(IAsyncResult result)
         {
             StorageDevice device = Guide.EndShowStorageDeviceSelector(result);
+            if (device == null || !device.IsConnected)
+            {
+                selecting_ = false;   //cancelled or removed: ask again
+                return;
+            }
             using (StorageContainer container = device.OpenContainer(Title))
             {
                 string file = Path.Combine(container.Path, FileName);
@@ -59,10 +71,11 @@ namespace Highscores
 
         void Save()
         {
-            if (storage_ == null)
+            if (storage_ == null || !storage_.IsConnected)
                 return;
             using (StorageContainer container = storage_.OpenContainer(Title))
-                File.WriteAllLines(Path.Combine(container.Path, FileName), Scores.ConvertAll(s => s.Encode()));
+                lock (Scores)
+                    File.WriteAllLines(Path.Combine(container.Path, FileName), Scores.ConvertAll(s => s.Encode()));
         }
 
         /// <summary>
@@ -70,20 +83,26 @@ namespace Highscores
         /// </summary>
         public void SetScore(Highscore score)
         {
-            string top = Scores.Count > 0 ? Scores[0].Encode() : null;
-            Scores.RemoveAll(s => s.Gamer == score.Gamer);
-            Scores.Add(score);
-            Scores.Sort();
-            Save();
-            if (Scores[0].Encode() != top && HighscoresChanged != null)
-                HighscoresChanged(this, Scores[0]);
+            lock (Scores)
+            {
+                string top = Scores.Count > 0 ? Scores[0].Encode() : null;
+                Scores.RemoveAll(s => s.Gamer == score.Gamer);
+                Scores.Add(score);
+                Scores.Sort();
+                Save();
+                if (Scores[0].Encode() != top && HighscoresChanged != null)
+                    HighscoresChanged(this, Scores[0]);
+            }
         }
 
         void Merge(Highscore score)
         {
-            Highscore old = Scores.Find(s => s.Gamer == score.Gamer);
-            if (old == null || score.When > old.When)
-                SetScore(score);
+            lock (Scores)
+            {
+                Highscore old = Scores.Find(s => s.Gamer == score.Gamer);
+                if (old == null || score.When > old.When)
+                    SetScore(score);
+            }
         }
 
         /// <summary>
@@ -91,11 +110,14 @@ namespace Highscores
         /// </summary>
         public void GetNextHighScoreToSend(PacketWriter writer)
         {
-            writer.Write(Scores.Count > 0);
-            if (Scores.Count > 0)
+            lock (Scores)
             {
-                next_ = (next_ + 1) % Scores.Count;
-                Scores[next_].Write(writer);
+                writer.Write(Scores.Count > 0);
+                if (Scores.Count > 0)
+                {
+                    next_ = (next_ + 1) % Scores.Count;
+                    Scores[next_].Write(writer);
+                }
             }
         }
 

@@ -107,6 +107,7 @@ namespace AvatarHotDog
             playerIndex = player;
             Discription = discription;
             playerIndex = player;
+            GamerTag = gamer.Gamertag;
             AvatarLoaded = true;
         }
 
@@ -405,12 +406,10 @@ namespace AvatarHotDog
 
         public void Draw3D(AvatarCamera camera)
         {
-            Renderer.View = camera.View;
-            Renderer.Projection = camera.Projection;
-
-
             if (Renderer != null)
             {
+                Renderer.View = camera.View;
+                Renderer.Projection = camera.Projection;
                 Renderer.Draw(BonesToDraw, new AvatarExpression());
                 DrawArcheryStuff(camera, MathHelper.Pi);
             }

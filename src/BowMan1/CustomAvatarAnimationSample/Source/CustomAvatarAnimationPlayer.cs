@@ -45,7 +45,7 @@ namespace CustomAvatarAnimation
             get { return length; }
         }
 
-        // setting the position starts the keyframes over; the next Update applies them up to it
+        // setting the position starts the keyframes over from the bind pose; the next Update applies them up to it
         public TimeSpan CurrentPosition
         {
             get { return position; }
@@ -53,6 +53,7 @@ namespace CustomAvatarAnimation
             {
                 position = value;
                 currentKeyframe = 0;
+                Array.Fill(boneTransforms, Matrix.Identity);
             }
         }
 
@@ -69,6 +70,7 @@ namespace CustomAvatarAnimation
                 {
                     position = new TimeSpan((position.Ticks % length.Ticks + length.Ticks) % length.Ticks);
                     currentKeyframe = 0;
+                    Array.Fill(boneTransforms, Matrix.Identity);
                 }
                 else
                     position = position < TimeSpan.Zero ? TimeSpan.Zero : length;

@@ -1175,7 +1175,6 @@ namespace CustomAvatarAnimationSample
             }
             else if (!FirstPlayerTurn)
             {
-                Archer2.NumArrows--;
                 HitGround.Play();
                 Archer2.ActiveAnimation = RunningAnimation.laugh;
                 Archer1.ActiveAnimation = RunningAnimation.die;
@@ -2580,7 +2579,6 @@ namespace CustomAvatarAnimationSample
                             Archer2.Renderer = new AvatarRenderer(SecondPlayerAvatar);
                             Change2pAvatar = false;
                         }
-                        break;
                     }
                 }
             }

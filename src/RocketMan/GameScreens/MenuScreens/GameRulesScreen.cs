@@ -25,9 +25,7 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
 
         public override void Draw(GameTime gameTime, SpriteBatch Sprite)
         {
-            Sprite.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Deferred, SaveStateMode.SaveState);
             
-            Sprite.End();
         }
     }
 }

@@ -361,6 +361,7 @@ namespace Avatar_Jetpack {
             {
                 cameraArc += 0.05f;
             }
+            cameraArc = MathHelper.Clamp(cameraArc, MinCamArc, MaxCamArc);
 
             if (Game1.GameHelper.KS.IsKeyDown(Keys.Left))
             {

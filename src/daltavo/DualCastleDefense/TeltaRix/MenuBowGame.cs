@@ -79,6 +79,7 @@ namespace ExcapeFromJerseyShore
                 if (CheckCollision(Arrows[i]))
                 {
                     Arrows.RemoveAt(i);
+                    i--;
                 }
             }
         }

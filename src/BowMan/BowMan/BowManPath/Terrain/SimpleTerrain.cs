@@ -153,6 +153,8 @@ namespace TerrainDemo
 
             device.RenderState.CullMode = CullMode.CullClockwiseFace;
 
+            Draw(world * reflectionMatrix, view, projection);
+
             device.ClipPlanes.DisableAll();
             device.RenderState.CullMode = CullMode.CullCounterClockwiseFace;
 
@@ -198,6 +200,7 @@ namespace TerrainDemo
             device.Indices = ib;
             device.VertexDeclaration = declaration;
 
+            terrainShader.CurrentTechnique = terrainShader.Techniques["Water"];
             terrainShader.Parameters["WorldMatrix"].SetValue(world);
             terrainShader.Parameters["WorldViewProjectionMatrix"].SetValue(world * Camera.Frustum.Matrix);
             terrainShader.Parameters["ApplicationTime"].SetValue(gt);
