@@ -407,16 +407,16 @@ namespace CustomAvatarAnimationSample
             Camera.Update();
             firstPlayerIndex = player;
             
-            bool fdS = false;
+            bool foundGamer = false;
             foreach (SignedInGamer s in Gamer.SignedInGamers)
             {
                 if (s.PlayerIndex == firstPlayerIndex)
                 {
                     FirstPlayerAvatar = new AvatarDescription(s.Avatar.Description);
-                    fdS = true;
+                    foundGamer = true;
                 }
             }
-            if (!fdS)
+            if (!foundGamer)
             {				
          	   FirstPlayerAvatar = AvatarDescription.CreateRandom();
             }
@@ -1021,7 +1021,7 @@ namespace CustomAvatarAnimationSample
                             Archer1.ActiveAnimation = RunningAnimation.inGame;
                             Archer1.ResetAnimationThing = true;
 						    FirstPointSelected = true;
-						    FirstPointPosition = new Vector2(640, 400) + Camera.Position;
+						    FirstPointPosition = DefaultCursorLocation + Camera.Position;
 					    }
 				    }
 				    else
@@ -1057,7 +1057,7 @@ namespace CustomAvatarAnimationSample
                                 Archer2.ActiveAnimation = RunningAnimation.inGame;
                                 Archer2.ResetAnimationThing = true;
                                 FirstPointSelected = true;
-                                FirstPointPosition = new Vector2(640, 400) + Camera.Position;
+                                FirstPointPosition = DefaultCursorLocation + Camera.Position;
                             }
                         }
                         else
@@ -1266,8 +1266,7 @@ namespace CustomAvatarAnimationSample
         }
         private int GetStartDistance()
         {
-            int nextStartDistance = RockRand.Next(MinStartDistance, MaxStartDistance);
-            return nextStartDistance;
+            return RockRand.Next(MinStartDistance, MaxStartDistance);
         }
         private void ResetNewGame()
         {
@@ -1275,7 +1274,7 @@ namespace CustomAvatarAnimationSample
             GameEnded = false;
             Player1Arrow.InUse = false;
             Vector2 StartPosition = new Vector2(300, ScreenTileSize.Y - 150);
-            Archer1 = new Archer(true, StartPosition, new Vector2(StartPosition.X + 150, 3600), new Vector3(-1.5f, MathHelper.Pi, -1.7f), FirstPlayerAvatar);
+            Archer1 = new Archer(true, StartPosition, new Vector2(StartPosition.X + 150, 3600), AvatarRotation, FirstPlayerAvatar);
             Archer1.GroundDir = new Ground(new Vector2(Archer1.DesiredPos.X - (GroundTargets[0].Width / 1.5f), Archer1.DesiredPos.Y - (GroundTargets[0].Height / 4)) + new Vector2(50, 0));
             StartPosition = new Vector2((float)(300 + GetStartDistance()), ScreenTileSize.Y - 150);
             Archer2 = new Archer(false, StartPosition, new Vector2(StartPosition.X - 150, 3600), new Vector3(1.5f, 0, -1.7f), TwoPlayer ? SecondPlayerAvatar : RandomDiscription);
@@ -1369,12 +1368,12 @@ namespace CustomAvatarAnimationSample
                 MovingCloudPosition.X = -1300;
             }
 
-            float Something = 0;
+            float wallScroll = 0;
             if (Camera.Position.X < Camera.DesiredPosition.X)
-                Something = Math.Abs(Camera.Position.X - Camera.DesiredPosition.X) / 40f;
+                wallScroll = Math.Abs(Camera.Position.X - Camera.DesiredPosition.X) / 40f;
             else
-                Something = -Math.Abs(Camera.Position.X - Camera.DesiredPosition.X) / 40f;
-            MovingWallPosition.X += Something;
+                wallScroll = -Math.Abs(Camera.Position.X - Camera.DesiredPosition.X) / 40f;
+            MovingWallPosition.X += wallScroll;
             if (MovingWallPosition.X > 0 || MovingWallPosition.X < -2600)
             {
                 MovingWallPosition.X = -1300;
@@ -1524,9 +1523,9 @@ namespace CustomAvatarAnimationSample
                 if (Vector3.Distance(AvatarActualHeadPosition, Air.PositionV3) < .4f)
                 {
                     float randX = 100;
-                    float randY = 10;
-                    randY = Vector3.Distance(Air.PositionV3, AvatarActualHeadPosition);
-                    if (randY < .4f)
+                    float distanceToHead = 10;
+                    distanceToHead = Vector3.Distance(Air.PositionV3, AvatarActualHeadPosition);
+                    if (distanceToHead < .4f)
                     {
                         Air.InUse = false;
                         NextTurn(true);
@@ -1742,10 +1741,10 @@ namespace CustomAvatarAnimationSample
             InfluencedBones.Add((int)avatarBone);
 
             int index = InfluencedBones[0] + 1;
-            while ((int)index < (int)parentBones.Count)
+            while (index < parentBones.Count)
             {
-                if (InfluencedBones.Contains((int)parentBones[index]))
-                    InfluencedBones.Add((int)index);
+                if (InfluencedBones.Contains(parentBones[index]))
+                    InfluencedBones.Add(index);
                 index++;
             }
             return InfluencedBones;
@@ -1758,7 +1757,7 @@ namespace CustomAvatarAnimationSample
             for (int bone = 1; bone < worldTransforms.Count; bone++)
             {
                 Matrix localTransform = Matrix.Multiply(animationTransforms[bone], bindPose[bone]);
-                Matrix parent = worldTransforms[(int)parentBones[bone]];
+                Matrix parent = worldTransforms[parentBones[bone]];
 
                 localTransforms[bone] = localTransform;
                 worldTransforms[bone] = Matrix.Multiply(localTransform, parent);
@@ -1895,8 +1894,8 @@ namespace CustomAvatarAnimationSample
                 }
                 AIFirstRun = false;
                 FirstPointSelected = true;
-                FirstPointPosition = new Vector2(640, 400) + Camera.Position;
-                DesiredAICursorPosition = new Vector2(640, 400) + AIDirection * AIFirePower;
+                FirstPointPosition = DefaultCursorLocation + Camera.Position;
+                DesiredAICursorPosition = DefaultCursorLocation + AIDirection * AIFirePower;
                 DesiredAICursorPosition = Vector2.Clamp(DesiredAICursorPosition, Vector2.Zero, new Vector2(1280, 800));
             }
             if (FirstPointSelected)
@@ -2115,16 +2114,16 @@ namespace CustomAvatarAnimationSample
         {
             MultiPlayer = true;
             secondPlayerIndex = index;
-            bool fdS = false;
+            bool foundGamer = false;
             foreach (SignedInGamer s in Gamer.SignedInGamers)
             {
                 if (s.PlayerIndex == secondPlayerIndex)
                 {
                     SecondPlayerAvatar = new AvatarDescription(s.Avatar.Description);
-                    fdS = true;
+                    foundGamer = true;
                 }
             }
-            if (!fdS)
+            if (!foundGamer)
             {
                 SecondPlayerAvatar = AvatarDescription.CreateRandom();
             }
@@ -3016,7 +3015,7 @@ namespace CustomAvatarAnimationSample
                     {
                         DesiredRotation = (Rand.Next(175) + 50) / 1000f;
                     }
-                    desiredInterval = (float)Math.Abs(Rotation-DesiredRotation) / 100;
+                    desiredInterval = Math.Abs(Rotation-DesiredRotation) / 100;
                 }
                 desiredInterval *= .985f;
                 interval = MathHelper.Lerp(interval, desiredInterval, .01f);
