@@ -161,7 +161,7 @@ namespace AvatarHotDog
             BottomBones.Clear();
             BonesTransformedToWorldSpace.Clear();
 
-            for (int i = 0; i < 71; i++)
+            for (int i = 0; i < AvatarRenderer.BoneCount; i++)
             {
 
                 BonesTransformedToWorldSpace.Add(Matrix.Identity);
@@ -212,26 +212,26 @@ namespace AvatarHotDog
                 switch (CurrentAnimation)
                 {
                     case AimationState.Standing:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                         {
                             BonesToDraw[i] = GlobalAvatarAnimations.Stand.BoneTransforms[i];
                         }
                         UpdateFiringAnimation();
                         break;
                     case AimationState.Celebrate:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                         {
                             BonesToDraw[i] = GlobalAvatarAnimations.Celebrate.BoneTransforms[i];
                         }
                         break;
                     case AimationState.Faint:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                         {
                             BonesToDraw[i] = GlobalAvatarAnimations.Faint.BoneTransforms[i];
                         }
                         break;
                     case AimationState.Laugh:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                         {
                             BonesToDraw[i] = GlobalAvatarAnimations.Laugh.BoneTransforms[i];
                         }
@@ -454,26 +454,26 @@ namespace AvatarHotDog
         private static void BowBonesToWorldSpace(AvatarRenderer renderer, List<Matrix> TransformsToUpdate, List<Matrix> boneToUpdate)
         {
             IList<Matrix> bindPose = renderer.BindPose;
-            IList<Matrix> initialInverseBonePose = TransformsToUpdate;
+            IList<Matrix> animationTransforms = TransformsToUpdate;
             IList<int> parentBones = renderer.ParentBones;
-            for (int index1 = 0; index1 < 71; ++index1)
+            for (int i = 0; i < AvatarRenderer.BoneCount; ++i)
             {
-                Matrix matrix = parentBones[index1] != -1 ? boneToUpdate[parentBones[index1]] : renderer.World;
-                boneToUpdate[index1] = Matrix.Multiply(Matrix.Multiply(initialInverseBonePose[index1],
-                                                                       bindPose[index1]), matrix);
+                Matrix parent = parentBones[i] != -1 ? boneToUpdate[parentBones[i]] : renderer.World;
+                boneToUpdate[i] = Matrix.Multiply(Matrix.Multiply(animationTransforms[i],
+                                                                  bindPose[i]), parent);
             }
         }
 
         private List<int> FindInfluencedBones(AvatarBone avatarBone, ReadOnlyCollection<int> parentBones)
         {
-            List<int> intList = new List<int>();
-            intList.Add((int)avatarBone);
-            for (int index = (int)intList[0] + 1; index < parentBones.Count; ++index)
+            List<int> influencedBones = new List<int>();
+            influencedBones.Add((int)avatarBone);
+            for (int index = influencedBones[0] + 1; index < parentBones.Count; ++index)
             {
-                if (intList.Contains(parentBones[index]))
-                    intList.Add(index);
+                if (influencedBones.Contains(parentBones[index]))
+                    influencedBones.Add(index);
             }
-            return intList;
+            return influencedBones;
         }
     }
 }

@@ -85,7 +85,7 @@ namespace ExcapeFromJerseyShore
             BottomBones.Clear();
             BonesTransformedToWorldSpace.Clear();
 
-            for (int i = 0; i < 71; i++)
+            for (int i = 0; i < AvatarRenderer.BoneCount; i++)
             {
                 BonesTransformedToWorldSpace.Add(Matrix.Identity);
                 BonesToDraw.Add(Matrix.Identity);
@@ -144,9 +144,9 @@ namespace ExcapeFromJerseyShore
 
         public Vector3 DetermineWhereArrowWillGo()
         {
-            float traveltime = _3DGameManager.ActiveArrow.Velocity.Y;
+            float CurrVelocity = _3DGameManager.ActiveArrow.Velocity.Y;
 
-            int TotalFlightTime = (int)(traveltime / 0.004f);
+            int TotalFlightTime = (int)(CurrVelocity / 0.004f);
 
             Vector3 WhereGo = _3DGameManager.ActiveArrow.Velocity * TotalFlightTime;
             Vector3 WindAdjust = _3DGameManager.WindVelocity / 2f * (float)(TotalFlightTime * TotalFlightTime);
@@ -171,20 +171,20 @@ namespace ExcapeFromJerseyShore
                 switch (CurrentAnimation)
                 {
                     case AimationState.Standing:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                             BonesToDraw[i] = GlobalAvatarAnimations.Stand.BoneTransforms[i];
                         UpdateFiringAnimation();
                         break;
                     case AimationState.Celebrate:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                             BonesToDraw[i] = GlobalAvatarAnimations.Celebrate.BoneTransforms[i];
                         break;
                     case AimationState.Faint:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                             BonesToDraw[i] = GlobalAvatarAnimations.Faint.BoneTransforms[i];
                         break;
                     case AimationState.Laugh:
-                        for (int i = 0; i < 71; i++)
+                        for (int i = 0; i < AvatarRenderer.BoneCount; i++)
                             BonesToDraw[i] = GlobalAvatarAnimations.Laugh.BoneTransforms[i];
                         break;
                     default:
