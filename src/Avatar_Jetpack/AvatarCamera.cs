@@ -16,13 +16,13 @@ namespace Avatar_Jetpack {
         private float MaxCamArc = -1;
         private float MinCamArc = -2.9f;
 
-        public float cameraArc = -1.767f;
-        public float cameraRotation = 3.133f;
-        public float cameraDistance = 50.79f;
+        public float cameraArc = CameraDefaultArc;
+        public float cameraRotation = CameraDefaultRotation;
+        public float cameraDistance = CameraDefaultDistance;
         public const float CameraDefaultArc = -1.767f;
         const float CameraDefaultRotation = 3.133f;
         const float CameraDefaultDistance = 50.79f;
-        private float DesiredCameraDistance = 50.79f;
+        private float DesiredCameraDistance = CameraDefaultDistance;
         private Random rand = new Random();
         private float DesiredRotation = 0.0f;
 

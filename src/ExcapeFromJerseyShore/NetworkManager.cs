@@ -347,7 +347,7 @@ namespace Avatar_Jetpack
 
                         Vector3 WindVelo = reader.ReadVector3();
 
-                        if (WindVelo.X != 100)
+                        if (WindVelo.X != IrreggularWindVelo.X)
                         {
                             //modify the position of the wind mover
                             _3DGameManager.WindVelocity = -WindVelo;

@@ -394,12 +394,12 @@ namespace ExcapeFromJerseyShore
             {
                 if (LastArrowHitPosition == Vector3.Zero)
                 {
-                    Range = (int)(80);
+                    Range = 80;
                     PerfectShot = DeterminePerfectShot();
                 }
                 else
                 {
-                    Range = (int)((int)Range * .75f);
+                    Range = (int)(Range * .75f);
                     PerfectShot = DeterminePerfectShot();
                 }
 
