@@ -65,9 +65,9 @@ namespace AvatarHotDog
                                     float randomZ = randomNumbers.Next(1000) / 1000f;
 
                                     Vector3 tree = new Vector3(x + randomX, 0, z + randomZ);
-                                    float height = (float)terrain.GetAccurateHeight(ref tree);
+                                    float height = terrain.GetAccurateHeight(ref tree);
                                     Vector3 tree2 = new Vector3(x + randomX + 1, 0, z + randomZ + 1);
-                                    float height2 = (float)terrain.GetAccurateHeight(ref tree2);
+                                    float height2 = terrain.GetAccurateHeight(ref tree2);
                                     tree.Y = Math.Min(height, height2);
                                     returnValue.Add(tree);
                                 }
@@ -83,7 +83,7 @@ namespace AvatarHotDog
         {
             List<Vector3> returnValue = new List<Vector3>();
 
-            int maxTreesGenerated = 0;
+            int treesGenerated = 0;
 
             Random randomNumbers = new Random();
 
@@ -101,9 +101,9 @@ namespace AvatarHotDog
 
                             if (x < 0 || x > 256 || (z < 0 || z > 256))
                             {
-                                if (maxTreesGenerated < maxTrees)
+                                if (treesGenerated < maxTrees)
                                 {
-                                    maxTreesGenerated++;
+                                    treesGenerated++;
 
                                     returnValue.Add(tree);
                                     returnValue.Add(new Vector3(tree.X, tree.Y, tree.Z));
@@ -130,7 +130,7 @@ namespace AvatarHotDog
                     if (randomNumber < frequency)
                     {
                         Vector3 grass = new Vector3(x + randomNumbers.Next(-100, 100) / 100f, 0, z + randomNumbers.Next(-100, 100) / 100f);
-                        grass.Y = (float)terrain.GetAccurateHeight(ref grass);
+                        grass.Y = terrain.GetAccurateHeight(ref grass);
                         if (grass.Y > 1f && grass.Y < 5.0f)
                         {
                             if (Vector3.Distance(new Vector3(grass.X, 0, grass.Z), new Vector3(256, 0, 256)) < 200)

@@ -52,8 +52,7 @@ namespace AvatarHotDog
                                     rockTexture,
                                     snowTexture);
 
-            Matrix tempWorld = Matrix.CreateScale(1f) * Matrix.CreateWorld(TerrainPosition, Vector3.Forward, Vector3.Up); 
-            terrain.TerrainWorld = tempWorld;
+            terrain.TerrainWorld = Matrix.CreateScale(1f) * Matrix.CreateWorld(TerrainPosition, Vector3.Forward, Vector3.Up); 
             terrainHeight = -TerrainPosition.Y;
         }
 
@@ -68,8 +67,7 @@ namespace AvatarHotDog
             if (GameHelper.KS.IsKeyDown(Keys.W)) { TerrainPosition.Y += 0.1f;  }
             else if (GameHelper.KS.IsKeyDown(Keys.S)) { TerrainPosition.Y -= 0.1f;  }
 
-            Matrix tempWorld = Matrix.CreateScale(1f) * Matrix.CreateWorld(TerrainPosition, Vector3.Forward, Vector3.Up);
-            terrain.TerrainWorld = tempWorld;
+            terrain.TerrainWorld = Matrix.CreateScale(1f) * Matrix.CreateWorld(TerrainPosition, Vector3.Forward, Vector3.Up);
             terrainHeight = -TerrainPosition.Y;
         }
 
@@ -80,9 +78,7 @@ namespace AvatarHotDog
 
         public float GetHeight(ref Vector3 Pos)
         {
-            Vector3 pos = Pos;
-            float h = terrain.heightMap[(int)MathHelper.Clamp(pos.Z, 1, 255), (int)MathHelper.Clamp(pos.X, 1, 255)];
-            return h;
+            return terrain.heightMap[(int)MathHelper.Clamp(Pos.Z, 1, 255), (int)MathHelper.Clamp(Pos.X, 1, 255)];
         }
 
         public float GetAccurateHeight(ref Vector3 Position)
@@ -94,9 +90,7 @@ namespace AvatarHotDog
                 float inter = (dx + dz) / 2;
                 float x1 = terrain.heightMap[(int)MathHelper.Clamp(Position.Z, 0, 255), (int)MathHelper.Clamp(Position.X, 0, 255)];
                 float x2 = terrain.heightMap[(int)MathHelper.Clamp(Position.Z + 1, 0, 255), (int)MathHelper.Clamp(Position.X + 1, 0, 255)];
-                float Height = MathHelper.Lerp(x1, x2, inter);
-
-                return Height;
+                return MathHelper.Lerp(x1, x2, inter);
             }
             return 0;
         }

@@ -213,8 +213,7 @@ namespace Avatar_Jetpack
                 for (int y = 0; y < terrainLength; y++)
                 {
                     {
-                        float tmp = (float)Treedata[x, y];
-                        if (tmp != 0)
+                        if (Treedata[x, y] != 0)
                         {
                             if (rand.Next(6000) == 3)
                             {
@@ -262,8 +261,7 @@ namespace Avatar_Jetpack
                 for (int y = 0; y < terrainLength; y++)
                 {
                     {
-                        float tmp = (float)Treedata[x, y];
-                        if (tmp != 0)
+                        if (Treedata[x, y] != 0)
                         {
                             if (rand.Next(3000) == 3)
                             {

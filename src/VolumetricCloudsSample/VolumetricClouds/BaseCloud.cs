@@ -99,8 +99,8 @@ namespace VolumetricCloudsSample.VolumetricClouds
 
                 if (particleScale == 0) particleScale = Vector3.Distance(volume.Min, volume.Max) / 4.5f;
 
-                int ddd = (int)(16 / (volume.Max.Y) * (yy));
-                m_sprites[i].Data = new Vector4((ddd) / 100f, particleScale, particleScale, disipation);
+                int cell = (int)(16 / (volume.Max.Y) * (yy));
+                m_sprites[i].Data = new Vector4((cell) / 100f, particleScale, particleScale, disipation);
 
                 m_sprites[i].Data = new Vector4(((float)rnd.Next(0,16)) / 100f, particleScale, particleScale, disipation);
             }

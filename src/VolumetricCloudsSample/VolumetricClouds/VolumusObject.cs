@@ -82,10 +82,9 @@ namespace VolumetricCloudsSample.VolumetricClouds
             points[6] = new VertexPositionColor(Corners[6], Color.Green );
             points[7] = new VertexPositionColor(Corners[7], Color.Green );
 
-            short[] Indexes = new short[]{ 0, 1, 0, 2, 1, 3, 2, 3, 
+            index = new short[]{ 0, 1, 0, 2, 1, 3, 2, 3, 
 								     4, 5, 4, 6, 5, 7, 6, 7, 
 								     0, 4, 1, 5, 2, 6, 3, 7 };
-            index = Indexes;
         }
 
         #endregion

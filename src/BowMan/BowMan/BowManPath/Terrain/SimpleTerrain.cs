@@ -167,12 +167,12 @@ namespace TerrainDemo
             device.Indices = ib;
             device.VertexDeclaration = declaration;
 
-            Matrix wvp = view * projection;
+            Matrix viewProjection = view * projection;
 
 
             terrainShader.CurrentTechnique = terrainShader.Techniques["Terrain"];
             terrainShader.Parameters["WorldMatrix"].SetValue(world);
-            terrainShader.Parameters["WorldViewProjectionMatrix"].SetValue(world * wvp);
+            terrainShader.Parameters["WorldViewProjectionMatrix"].SetValue(world * viewProjection);
             terrainShader.Parameters["LightDirection"].SetValue(LightDirection);
             terrainShader.Parameters["DetailMap1"].SetValue(detailMap1);
             terrainShader.Parameters["DetailMap2"].SetValue(detailMap2);
