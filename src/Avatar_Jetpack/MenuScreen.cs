@@ -13,7 +13,7 @@ namespace Avatar_Jetpack
     public class MenuScreen : GameScreen
     {
         public static Stack<GameScreen> MenuScreenStack = new Stack<GameScreen>();
-        public static GameScreen MMScreen, SelectTypeScreen, classSelectTypeScreen, TrialScreen, HSScreen, SBScreen,
+        public static GameScreen MMScreen, SelectTypeScreen, classicSelectTypeScreen, TrialScreen, HSScreen, SBScreen,
                                  DifficultyScreen, classicDifficultyScreen, NetworkScreen, Player2StartScreen;
         public static MenuBowGame BowGame;
 
@@ -32,7 +32,7 @@ namespace Avatar_Jetpack
         {
             MMScreen = new MainMenuScreen();
             SelectTypeScreen = new GameTypeScreen();
-            classSelectTypeScreen = new GameTypeScreen { Classic = true };
+            classicSelectTypeScreen = new GameTypeScreen { Classic = true };
             TrialScreen = new TrialModeScreen();
             HSScreen = new HighScoresScreen();
             SBScreen = new VelleVexScreen();
@@ -40,7 +40,7 @@ namespace Avatar_Jetpack
             classicDifficultyScreen = new DifficultySelectorScreen { Classic = true };
             NetworkScreen = new ChooseNetworkGameScreen();
             Player2StartScreen = new ClassicPlayer2StartScreen();
-            foreach (GameScreen screen in new GameScreen[] { MMScreen, SelectTypeScreen, classSelectTypeScreen, TrialScreen, HSScreen,
+            foreach (GameScreen screen in new GameScreen[] { MMScreen, SelectTypeScreen, classicSelectTypeScreen, TrialScreen, HSScreen,
                                                              SBScreen, DifficultyScreen, classicDifficultyScreen, NetworkScreen, Player2StartScreen })
                 screen.LoadContent(Content);
 

@@ -61,8 +61,7 @@ namespace ExcapeFromJerseyShore
 
             multiThreading = new ThreadPoolComponent(this);
             Components.Add(multiThreading);
-            GamerServicesComponent component = new GamerServicesComponent(this);
-            Components.Add(component);
+            Components.Add(new GamerServicesComponent(this));
 
             SignedInGamer.SignedIn += new EventHandler<SignedInEventArgs>(SignedInGamer_SignedIn);
             SignedInGamer.SignedOut += new EventHandler<SignedOutEventArgs>(SignedInGamer_SignedOut);

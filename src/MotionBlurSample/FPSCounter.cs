@@ -36,8 +36,7 @@ namespace MotionBlurSample
         {
             //Get the elapsed time from gameTime in seconds, and put it into the
             //frame times array.
-            float f = (float)gameTime.ElapsedRealTime.TotalSeconds;
-            fpsBuffer[fpsIndex] = f;
+            fpsBuffer[fpsIndex] = (float)gameTime.ElapsedRealTime.TotalSeconds;
             //Increment the index
             fpsIndex++;
             //If the index is greater than the size of the array, reset to 0

@@ -32,7 +32,7 @@ namespace ExcapeFromJerseyShore.Tests
             Assert.True((bool)Read(classic, "Paused"));
             game.Press(Buttons.A);
             Assert.True(game.Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
-            Assert.Same(MenuScreen.classSelectTypeScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
+            Assert.Same(MenuScreen.classicSelectTypeScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
         }
 
         [Fact]
@@ -69,7 +69,7 @@ namespace ExcapeFromJerseyShore.Tests
                 Assert.Equal(oneAims ? BowMan1.PauseState.Player1Win : BowMan1.PauseState.Player2Win, Read(classic, "currentPauseState"));
                 game.Press(PlayerIndex.Two, Buttons.A);
                 Assert.True(game.Updates(300, () => Game1.GameScreenStack.Peek() == Game1.MainMenuScreen));
-                Assert.Same(MenuScreen.classSelectTypeScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
+                Assert.Same(MenuScreen.classicSelectTypeScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));
             }
             finally
             {
@@ -86,7 +86,7 @@ namespace ExcapeFromJerseyShore.Tests
             while (game.Run(() => MenuScreen.MenuScreenStack.Peek() != MenuScreen.MMScreen))
                 game.Press(Buttons.B);
             Choose(MenuScreen.MMScreen, 1);
-            Choose(MenuScreen.classSelectTypeScreen, twoPlayers ? 1 : 0);
+            Choose(MenuScreen.classicSelectTypeScreen, twoPlayers ? 1 : 0);
             if (twoPlayers)
             {
                 Assert.Same(MenuScreen.Player2StartScreen, game.Run(() => MenuScreen.MenuScreenStack.Peek()));

@@ -16,7 +16,7 @@ namespace ExcapeFromJerseyShore.Tests
             game.ToMainMenu();
             Assert.Same(MenuScreen.SelectTypeScreen, game.Choose(0));
             BackTo(Buttons.B);
-            Assert.Same(MenuScreen.classSelectTypeScreen, game.Choose(1));
+            Assert.Same(MenuScreen.classicSelectTypeScreen, game.Choose(1));
             BackTo(Buttons.Back);
             Assert.Same(MenuScreen.TrialScreen, game.Choose(2));
             BackTo(Buttons.B);

@@ -48,29 +48,28 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
 
         public void SetBoxes()
         {
-            Rectangle pos = new Rectangle((int)CenterPos.X, (int)CenterPos.Y, 225, 271);
             Color c = Color.White;
-            Vector2 pos2 = Vector2.Zero;
+            Vector2 pos = Vector2.Zero;
 
             for (int i = Boxes.Count - 1; i > selectedIndex; i--)
             {
-                pos2.Y = CenterPos.Y - ((i - selectedIndex) * BoxOffset);
-                pos2.X = CenterPos.X - ((i - selectedIndex) * BoxXOffset);
+                pos.Y = CenterPos.Y - ((i - selectedIndex) * BoxOffset);
+                pos.X = CenterPos.X - ((i - selectedIndex) * BoxXOffset);
                 c.A = (byte)MathHelper.Max(0, CenterAlpha - ((i - selectedIndex) * AlphaOffset));
-                Boxes[i].SetDesired(pos2, c, .44f);
+                Boxes[i].SetDesired(pos, c, .44f);
             }
 
             for (int i = 0; i < selectedIndex; i++)
             {
-                pos2.Y = CenterPos.Y - ((selectedIndex - i) * BoxOffset);
-                pos2.X = CenterPos.X + ((selectedIndex - i) * BoxXOffset);
+                pos.Y = CenterPos.Y - ((selectedIndex - i) * BoxOffset);
+                pos.X = CenterPos.X + ((selectedIndex - i) * BoxXOffset);
                 c.A = (byte)MathHelper.Max(0, CenterAlpha - ((selectedIndex - i) * AlphaOffset));
-                Boxes[i].SetDesired(pos2, c, .44f);
+                Boxes[i].SetDesired(pos, c, .44f);
             }
 
-            pos2.Y = (int)CenterPos.Y;
-            pos2.X = (int)CenterPos.X-40;
-            Boxes[selectedIndex].SetDesired(pos2, Color.White, SelectedScale);
+            pos.Y = (int)CenterPos.Y;
+            pos.X = (int)CenterPos.X-40;
+            Boxes[selectedIndex].SetDesired(pos, Color.White, SelectedScale);
             for (int i = 0; i < Boxes.Count; i++)
             {
                 Boxes[i].Update();

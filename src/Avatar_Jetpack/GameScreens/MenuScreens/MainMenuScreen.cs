@@ -88,7 +88,7 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
                         break;
 
                     case MenuScreenOptionManger.GenericOptions.SecondOption:
-                        MenuScreen.ChangeScreen(screen: MenuScreen.classSelectTypeScreen);
+                        MenuScreen.ChangeScreen(screen: MenuScreen.classicSelectTypeScreen);
                         break;
                     case MenuScreenOptionManger.GenericOptions.ThirdOption:
                         if (Guide.IsTrialMode)

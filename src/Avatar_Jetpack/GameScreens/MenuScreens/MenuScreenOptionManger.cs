@@ -45,18 +45,18 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
         #endregion
         public MenuScreenOptionManger(Texture2D UnSelectedTexture, 
                                       Texture2D SelectedTexture, 
-                                      List<Rectangle> Options, 
+                                      List<Rectangle> Rectangles, 
                                       SpriteFont Font)
         {
             this.Selected = SelectedTexture;
             this.UnSelected = UnSelectedTexture;
             List<string> Items = new List<string>();
-            for (int i = 0; i < Options.Count; i++)
+            for (int i = 0; i < Rectangles.Count; i++)
             {
                 Items.Add("");
             }
             Initilize(new Vector2(120, 270), 60, Items, Font);
-            ItemRectangles = Options;
+            ItemRectangles = Rectangles;
 
             this.Options = false;
 
